@@ -241,8 +241,8 @@ public class GameScript : MonoBehaviour {
 			// fills the counter.
 			if (speed == 0f && FINISHED == true && WIN == false) {
 				location++;
-				if (checkpointsList.Count - 1 < location) {
-					location = checkpointsList.Count - 1;
+				if (checkpointsList.Count < location) {
+					location = checkpointsList.Count;
 				}
 				CheckPointsText.GetComponent<Text>().text = (location).ToString() + " / " + (checkpointsList.Count).ToString();
 				WIN = true;
@@ -703,7 +703,7 @@ public class GameScript : MonoBehaviour {
 	}
 
 	public void RestartLevel(){
-		PlayerPrefs.SetInt ("restart_game", 1);
+		PlayerPrefs.SetInt ("restarted", 1);
 		PlayerPrefs.SetInt ("level", level);
 		PlayerPrefs.Save ();
 		Application.LoadLevel ("game");
