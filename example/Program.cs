@@ -80,17 +80,18 @@ public static class Program {
 	}
 
 	static IEnumerable<Widget> Shown () {
-		return widgets.Where (w => w.gameObject.activeSelf && (w.parent == null || w.parent.activeSelf)).ToList ();
+		return widgets.Where (w => w.gameObject.activeSelf && (w.parent == null || w.parent.activeSelf));
 	}
 
 	public static string Screen () {
 		List<string> lines = new List<string> { "== " + Engine.scene + " ==" };
-		foreach (Widget w in Shown ()) {
+		List<Widget> shown = Shown ().ToList ();
+		foreach (Widget w in shown) {
 			if (w.gameObject.GetComponent<Text> () != null)
 				lines.Add (w.name + ": " + w.gameObject.GetComponent<Text> ().text);
 		}
-		lines.Add ("buttons: " + string.Join (", ", Shown ().Where (w => w.down != null).Select (w => w.name)));
-		lines.Add ("panels: " + string.Join (", ", Shown ().Where (w => w.panel).Select (w => w.name)));
+		lines.Add ("buttons: " + string.Join (", ", shown.Where (w => w.down != null).Select (w => w.name)));
+		lines.Add ("panels: " + string.Join (", ", shown.Where (w => w.panel).Select (w => w.name)));
 		if (Engine.scene == "game") {
 			float finish = Engine.objects.Find (o => o.tag == "finish_point").transform.position.z;
 			lines.Add (string.Format (CultureInfo.InvariantCulture, "train at {0:0.0} m, finish at {1:0} m; view {2}; cab {3}; horn {4}",
