@@ -218,6 +218,9 @@ public class GameScript : MonoBehaviour {
 							WarningText.SetActive (true);
 							maxSpeed = 4f - ((level - 1) * 0.3f);
 							WarningText.GetComponent<Text> ().text = "REDUCE SPEED (<" + ((int)(maxSpeed * 10)).ToString () + ")";
+						} else {
+							// Farther ahead: searched again next step, until the warning is due.
+							startDangerZonePoint = -1;
 						}
 					} else {
 						warning = false;
@@ -254,7 +257,7 @@ public class GameScript : MonoBehaviour {
 				if (FindCheckpointInList (START_POINT)) {
 					// Seconds left over at a checkpoint are banked as bonus and then replaced by
 					// the next map's time.
-					bonusTime += secondsList [location] - seconds;
+					bonusTime += seconds;
 					location++;
 					// Clamped so secondsList and the display never go past the last checkpoint.
 					if (checkpointsList.Count - 1 < location) {
@@ -477,7 +480,7 @@ public class GameScript : MonoBehaviour {
 		// The start map always uses prefab 1, offset by -50 on z.
 		Instantiate (mapPrefabs [1], new Vector3 (0, 0, -50), mapPrefabs [1].transform.rotation);
 		int size = mapPrefabs [1].GetComponent<MapScript> ().points.Length;
-		seconds += mapsTime [1];
+		seconds += mapsTime [1] - ((level - 1) * 5);
 		secondsList.Add (mapsTime [1] - ((level - 1) * 5));
 		int index = 0;
 		for (int i = 0; i < size; i++) {
@@ -569,8 +572,7 @@ public class GameScript : MonoBehaviour {
 					dangerousPoints.Add (point);
 					dangerousMaps.Add (q);
 				} else {
-					// A zone ends at the point just before the first safe one; a zone that runs to
-					// the end of its map is never closed.
+					// A zone ends at the point just before the first safe one.
 					if (start != -1) {
 						end = index - 1;
 						endDangerList.Add (end);
@@ -582,6 +584,10 @@ public class GameScript : MonoBehaviour {
 
 				mapPrefabs [q].GetComponent<MapScript> ().points [i].GetComponent<BoxCollider> ().enabled = false;
 				index++;
+			}
+			// A zone that runs to the end of its map ends at its last point.
+			if (start != -1) {
+				endDangerList.Add (index - 1);
 			}
 			mapNumber++;
 		}

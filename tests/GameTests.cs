@@ -145,19 +145,39 @@ public class GameTests : IDisposable {
 		string screen = Cruise (40f);
 		Assert.Contains ("CheckPoints: 1 / 5", screen);
 		Assert.True (Number (screen, "Time: 0") * 60 + Number (screen, "Time: 0.:") > 50);
-		Do ("wait 105");
+		screen = Do ("wait 105");
 		Assert.True (Program.game.LosePanel.activeSelf);
+		// The seconds left at the checkpoint are the bonus: 60 less the 13 or more it took.
+		int bonus = Number (screen, "LoseScores: SCORES ") - Number (screen, "LoseTime: TIME ") - 10;
+		Assert.InRange (bonus, 31, 47);
 	}
 
 	[Fact]
 	public void DangerZoneWarnsAndLosesAtOrOverItsLimit () {
 		Start ("tutorial=1");
 		Do ("Play", "Level1");
+		Assert.DoesNotContain ("Warning", Cruise (20f));
+		Assert.Contains ("Warning: REDUCE SPEED (<40)", Cruise (30f));
 		Assert.Contains ("Warning: REDUCE SPEED (<40)", Cruise (80f));
 		Assert.DoesNotContain ("Warning", Cruise (110f));
 		Assert.False (Program.game.LosePanel.activeSelf);
 		Do ("gas 20");
 		Assert.True (Program.game.LosePanel.activeSelf);
+	}
+
+	[Fact]
+	public void DangerZoneRunningToTheEndOfItsMapEndsThere () {
+		Start ("tutorial=1");
+		Action build = Engine.scenes ["game"];
+		Engine.scenes ["game"] = () => {
+			build ();
+			foreach (GameObject map in Program.game.mapPrefabs)
+				map.GetComponent<MapScript> ().dangerRegion = map.GetComponent<MapScript> ().points.Skip (7).ToArray ();
+		};
+		Do ("Play", "Level1");
+		Assert.Contains ("Warning", Cruise (120f));
+		Assert.DoesNotContain ("Warning", Cruise (145f));
+		Assert.False (Program.game.LosePanel.activeSelf);
 	}
 
 	[Fact]
