@@ -480,8 +480,8 @@ public class GameScript : MonoBehaviour {
 		// The start map always uses prefab 1, offset by -50 on z.
 		Instantiate (mapPrefabs [1], new Vector3 (0, 0, -50), mapPrefabs [1].transform.rotation);
 		int size = mapPrefabs [1].GetComponent<MapScript> ().points.Length;
-		seconds += mapsTime [1] - ((level - 1) * 5);
 		secondsList.Add (mapsTime [1] - ((level - 1) * 5));
+		seconds += secondsList [0];
 		int index = 0;
 		for (int i = 0; i < size; i++) {
 			Vector3 pos = mapPrefabs [1].GetComponent<MapScript> ().points [i].transform.position;
