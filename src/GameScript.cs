@@ -151,7 +151,7 @@ public class GameScript : MonoBehaviour {
 		CreateLocations ();
 
 		CheckPointsText.GetComponent<Text>().text = (location).ToString() + " / " + (checkpointsList.Count).ToString();
-		TimeText.GetComponent<Text>().text = SetTime(seconds);
+		TimeText.GetComponent<Text>().text = FormatTime(seconds);
 		SpeedText.GetComponent<Text> ().text = ((int)(speed * 10f)).ToString () + " km/h";
 	}
 
@@ -265,7 +265,7 @@ public class GameScript : MonoBehaviour {
 					}
 					CheckPointsText.GetComponent<Text>().text = (location).ToString() + " / " + (checkpointsList.Count).ToString();
 					seconds = secondsList [location];
-					TimeText.GetComponent<Text>().text = SetTime(seconds);
+					TimeText.GetComponent<Text>().text = FormatTime(seconds);
 				}
 				NEW_CHECKPOINT = false;
 			}
@@ -322,7 +322,7 @@ public class GameScript : MonoBehaviour {
 			if (timer <= 0f) {
 				seconds--;
 				mainSeconds++;
-				TimeText.GetComponent<Text>().text = SetTime(seconds);
+				TimeText.GetComponent<Text>().text = FormatTime(seconds);
 				if (seconds < 0f) {
 					LOST = true;
 				}
@@ -380,10 +380,10 @@ public class GameScript : MonoBehaviour {
 	/// <summary>
 	/// Formats seconds as mm:ss, for example 125 gives "02:05".
 	/// </summary>
-	private string SetTime(int s){
+	private string FormatTime(int s){
 		int seconds = s % 60;
-		int tminutes = (int)(s / 60);
-		return (tminutes > 9 ? "" + tminutes : "0" + tminutes) + ":" + (seconds > 9 ? "" + seconds : "0" + seconds);
+		int minutes = s / 60;
+		return (minutes > 9 ? "" + minutes : "0" + minutes) + ":" + (seconds > 9 ? "" + seconds : "0" + seconds);
 	}
 
 	public void BackToSelectLevel(){
