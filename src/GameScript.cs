@@ -516,29 +516,29 @@ public class GameScript : MonoBehaviour {
 			end = -1;
 			// Index 1 is redrawn as 0 or 2, so random maps never use prefab 1; 1 is kept for the
 			// last map, which holds the finish.
-			int q = Random.Range (0, 5);
-			if (q == 1) {
-				q = (Random.Range (0, 100) % 2 == 1) ? 0 : 2;
+			int prefabIndex = Random.Range (0, 5);
+			if (prefabIndex == 1) {
+				prefabIndex = (Random.Range (0, 100) % 2 == 1) ? 0 : 2;
 			}
 			if (curLevelLength == 0f) {
-				q = 1;
+				prefabIndex = 1;
 			}
 
-			if (q == 1 || q == 3) {
-				secondsList.Add (mapsTime [q] - ((level - 1) * 5));
+			if (prefabIndex == 1 || prefabIndex == 3) {
+				secondsList.Add (mapsTime [prefabIndex] - ((level - 1) * 5));
 			} else {
-				secondsList.Add (mapsTime [q] - ((level - 1) * 10));
+				secondsList.Add (mapsTime [prefabIndex] - ((level - 1) * 10));
 			}
 
-			Instantiate (mapPrefabs [q], new Vector3 (0, 0, -50 + 100 * mapNumber), mapPrefabs [q].transform.rotation);
-			size = mapPrefabs [q].GetComponent<MapScript> ().points.Length;
+			Instantiate (mapPrefabs [prefabIndex], new Vector3 (0, 0, -50 + 100 * mapNumber), mapPrefabs [prefabIndex].transform.rotation);
+			size = mapPrefabs [prefabIndex].GetComponent<MapScript> ().points.Length;
 			for (int i = 0; i < size; i++) {
 				// The first point of every added map is a checkpoint.
 				if (i == 0) {
 					checkpointsList.Add (index);
 				}
 
-				Vector3 pos = mapPrefabs [q].GetComponent<MapScript> ().points [i].transform.position;
+				Vector3 pos = mapPrefabs [prefabIndex].GetComponent<MapScript> ().points [i].transform.position;
 				GameObject point = new GameObject ();
 				point.name = "p" + index;
 				point.tag = "point";
@@ -550,7 +550,7 @@ public class GameScript : MonoBehaviour {
 
 				// The last map's sixth point is where the finish trigger goes and serves as the
 				// final checkpoint.
-				if (curLevelLength == 0f && q == 1 && i == 5) {
+				if (curLevelLength == 0f && prefabIndex == 1 && i == 5) {
 					checkpointsList.Add (index);
 					Instantiate (FinishPoint, point.transform.position, FinishPoint.transform.rotation);
 				}
@@ -563,14 +563,14 @@ public class GameScript : MonoBehaviour {
 				pointVagon.GetComponent<BoxCollider> ().size = new Vector3 (0.05f, 0.05f, 0.05f);
 				pointVagon.GetComponent<BoxCollider> ().isTrigger = true;
 				pointsVagons.Add (pointVagon);
-				if (FindPointInDangerous (mapPrefabs [q], i) == true) {
+				if (FindPointInDangerous (mapPrefabs [prefabIndex], i) == true) {
 					if (start == -1) {
 						start = index;
 						startDangerList.Add (start);
 						print ("start = " + start);
 					}
 					dangerousPoints.Add (point);
-					dangerousMaps.Add (q);
+					dangerousMaps.Add (prefabIndex);
 				} else {
 					// A zone ends at the point just before the first safe one.
 					if (start != -1) {
@@ -582,7 +582,7 @@ public class GameScript : MonoBehaviour {
 					}
 				}
 
-				mapPrefabs [q].GetComponent<MapScript> ().points [i].GetComponent<BoxCollider> ().enabled = false;
+				mapPrefabs [prefabIndex].GetComponent<MapScript> ().points [i].GetComponent<BoxCollider> ().enabled = false;
 				index++;
 			}
 			// A zone that runs to the end of its map ends at its last point.
