@@ -237,7 +237,6 @@ public class GameScript : MonoBehaviour {
 				// The wagon follows its own point list so it can trail the train along the same
 				// path.
 				vagon.transform.position = Vector3.MoveTowards (vagon.transform.position, pointsVagons [VAGON_POINT].transform.position, Time.fixedDeltaTime * speed);
-			} else {
 			}
 
 			// Winning needs the finish trigger and a full stop; counting the last checkpoint here
